@@ -1,0 +1,14 @@
+/*
+ * Links one content record, through ContentId, to one product; each row holds one such pairing.
+ */
+using Nop.Core;
+
+namespace MelveVo.Plugin.Misc.ContentManager.Domain
+{
+    [System.Reflection.Obfuscation(Exclude = true, Feature = "renaming,string encryption")]
+    public class ContentProduct : BaseEntity
+    {
+        public int ContentId { get; set; }
+        public int ProductId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Query for category links, where ContentId picks the content record whose links are listed.
+ */
+using Nop.Web.Framework.Models;
+
+namespace MelveVo.Plugin.Misc.ContentManager.Models.Admin;
+
+public record ContentCategorySearchModel : BaseSearchModel
+{
+    public int ContentId { get; set; }
+}
