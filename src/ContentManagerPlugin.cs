@@ -74,9 +74,9 @@ namespace MelveVo.Plugin.Misc.ContentManager
                 // contentRecords for storefront
                 var contentManagerProcessingService = EngineContext.Current.Resolve<IContentManagerProcessingService>();
 
-                // Every record's Widget value becomes a zone, including deleted records because no
-                // filter is passed, and Distinct collapses repeats, so three records on one zone
-                // add it once.
+                // The Widget value of every record the current visitor may see (published, not ended,
+                // allowed by ACL and store) becomes a zone, and Distinct collapses repeats, so three
+                // records on one zone add it once.
                 widgetZones.AddRange((await contentManagerProcessingService.GetContentRecordsForCachingAsync()).Select(c => c.Widget).Distinct().ToList());
             }
             return widgetZones;

@@ -29,7 +29,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
     /// <summary>
     /// ContentManager processing service
     /// </summary>
-    public class ContentManagerProcessingService : IContentManagerProcessingService
+    public partial class ContentManagerProcessingService : IContentManagerProcessingService
     {
         #region Fields
 

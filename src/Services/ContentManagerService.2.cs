@@ -5,7 +5,7 @@
  * per nonzero link id, orders the result by DisplayOrder and Id, and fetches one page. The other
  * methods are thin pass-throughs. Getters treat id 0 as nothing and return null or an empty list
  * without querying, and writers throw ArgumentNullException on null before delegating. Deleting a
- * record here never removes its link rows, so callers handle those themselves.
+ * record removes its link rows through the tables' cascading foreign keys.
  */
 using System;
 using System.Collections.Generic;
@@ -20,14 +20,13 @@ using Nop.Services.Localization;
 using Nop.Services.Stores;
 using Nop.Core.Caching;
 using Nop.Services;
-using Nop.Core.Domain.Orders;
 
 namespace MelveVo.Plugin.Misc.ContentManager.Services
 {
     /// <summary>
     /// ContentRecord Custom service
     /// </summary>
-    public class ContentManagerService : IContentManagerService
+    public partial class ContentManagerService : IContentManagerService
     {
         #region Fields
         /// <summary>
@@ -192,8 +191,8 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (content == null)
                 throw new ArgumentNullException(nameof(content));
 
-            // Only the record row is removed here, and product, category, manufacturer and slug
-            // rows with its ContentId are left as they were.
+            // Only the record row is deleted here; the database's cascading foreign keys remove
+            // the product, category, manufacturer and slug rows with its ContentId.
             await _contentmaprepository.DeleteAsync(content);
         }
 

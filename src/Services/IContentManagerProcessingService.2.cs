@@ -11,7 +11,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
     /// <summary>
     /// Service content manager processing service
     /// </summary>
-    public interface IContentManagerProcessingService
+    public partial interface IContentManagerProcessingService
     {
         Task<IList<ContentRecord>> GetContentRecordsForCachingAsync();
         Task<IList<ContentForCaching>> GetContentsForWidgetAsync(int productId, int categoryId, int manufacturerId, string seName, string widgetZone);

@@ -29,7 +29,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
     /// <summary>
     /// Represents the ContentManager model factory implementation
     /// </summary>
-    public class ContentManagerModelFactory : IContentManagerModelFactory
+    public partial class ContentManagerModelFactory : IContentManagerModelFactory
     {
         #region Fields
 
