@@ -96,7 +96,7 @@ MappingExtensions.Mapper = new MapperConfiguration(config =>
         config.AddProfile(profile);
 }).CreateMapper();
 
-var mvc = services.AddControllersWithViews();
+var mvc = services.AddControllersWithViews().AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null);
 foreach (var assembly in pluginAssemblies)
     mvc.AddApplicationPart(assembly);
 mvc.AddRazorRuntimeCompilation(options => pluginAssemblies.ForEach(a => options.AdditionalReferencePaths.Add(a.Location)));

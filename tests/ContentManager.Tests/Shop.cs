@@ -29,6 +29,14 @@ public class Shop : WebApplicationFactory<Program>
         return shop;
     }
 
+    /// <summary>Creates a block through the admin's Create form ("save-continue") and returns its id.</summary>
+    public async Task<int> CreateBlockAsync(string title, string widget, params (string Key, string Value)[] fields)
+    {
+        var response = await PostAsync("/Admin/ContentAdmin/Create",
+            fields.Concat(new[] { ("Title", title), ("Widget", widget), ("Published", "true"), ("save-continue", "") }).ToArray());
+        return int.Parse(response.Headers.Location!.OriginalString.Split('/').Last());
+    }
+
     public async Task<string> GetAsync(string url)
     {
         var response = await Client.GetAsync(url);

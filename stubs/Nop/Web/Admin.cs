@@ -106,6 +106,13 @@ namespace Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions
 
         public static TEntity ToEntity<TEntity, TModel>(this TModel model, TEntity entity) where TEntity : BaseEntity where TModel : BaseNopModel =>
             Mapper.Map(model, entity);
+
+        public static TModel ToSettingsModel<TModel>(this Nop.Core.Configuration.ISettings settings) where TModel : BaseNopModel, ISettingsModel =>
+            Mapper.Map<TModel>(settings);
+
+        public static TSettings ToSettings<TSettings, TModel>(this TModel model, TSettings settings)
+            where TSettings : class, Nop.Core.Configuration.ISettings where TModel : BaseNopModel, ISettingsModel =>
+            Mapper.Map(model, settings);
     }
 }
 
