@@ -394,7 +394,8 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                     Title = content.Title,
                     Body = await _localizationService.GetLocalizedAsync(content, x=>x.Body),
                     Widget=content.Widget,
-                    DisplayOrder = content.DisplayOrder
+                    DisplayOrder = content.DisplayOrder,
+                    OnlyForHomePage = content.OnlyForHomePage
                 }); 
             }
 
