@@ -126,7 +126,7 @@ namespace Nop.Services.Configuration
         public async Task DeleteSettingAsync<T>() where T : Nop.Core.Configuration.ISettings
         {
             foreach (var property in Properties(typeof(T)))
-                foreach (var setting in _settingRepository.Table.Where(s => s.Name.ToLower() == (typeof(T).Name + "." + property.Name).ToLower()).ToList())
+                if (Find(typeof(T).Name + "." + property.Name, 0) is { } setting)
                     await _settingRepository.DeleteAsync(setting);
         }
 
