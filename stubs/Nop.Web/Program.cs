@@ -35,6 +35,8 @@ var builder = WebApplication.CreateBuilder(args);
 var services = builder.Services;
 var contentRoot = builder.Environment.ContentRootPath;
 var databasePath = Path.GetFullPath(Path.Combine(contentRoot, builder.Configuration["Database:Path"] ?? "App_Data/nop.db"));
+// the shop's App_Data folder (the plug-in's debug log goes there), and the database's folder
+Directory.CreateDirectory(Path.Combine(contentRoot, "App_Data"));
 Directory.CreateDirectory(Path.GetDirectoryName(databasePath));
 
 var pluginManager = new PluginManager(contentRoot, Path.Combine(Path.GetDirectoryName(databasePath), "installed_plugins.json"));
