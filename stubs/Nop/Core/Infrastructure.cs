@@ -230,28 +230,17 @@ namespace Nop.Core
         Task<Store> GetCurrentStoreAsync();
     }
 
+    /// <summary>One page of a list, with the count of all its items.</summary>
     public interface IPagedList<T> : IList<T>
     {
-        int PageIndex { get; }
-        int PageSize { get; }
         int TotalCount { get; }
-        int TotalPages { get; }
     }
 
     public class PagedList<T> : List<T>, IPagedList<T>
     {
-        public PagedList(IEnumerable<T> page, int pageIndex, int pageSize, int totalCount) : base(page)
-        {
-            PageIndex = pageIndex;
-            PageSize = Math.Max(pageSize, 1);
-            TotalCount = totalCount;
-            TotalPages = (int)((totalCount + (long)PageSize - 1) / PageSize);
-        }
+        public PagedList(IEnumerable<T> page, int totalCount) : base(page) => TotalCount = totalCount;
 
-        public int PageIndex { get; }
-        public int PageSize { get; }
         public int TotalCount { get; }
-        public int TotalPages { get; }
     }
 
     public static class AsyncIQueryableExtensions
@@ -263,7 +252,7 @@ namespace Nop.Core
             pageSize = Math.Max(pageSize, 1);
             var count = source.Count();
             var skip = (int)Math.Min((long)Math.Max(pageIndex, 0) * pageSize, int.MaxValue);
-            IPagedList<T> page = new PagedList<T>(source.Skip(skip).Take(pageSize).ToList(), pageIndex, pageSize, count);
+            IPagedList<T> page = new PagedList<T>(source.Skip(skip).Take(pageSize).ToList(), count);
             return Task.FromResult(page);
         }
     }

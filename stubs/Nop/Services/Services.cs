@@ -78,7 +78,7 @@ namespace Nop.Services.Configuration
         Task SaveSettingAsync<T>(T settings, int storeId = 0) where T : Nop.Core.Configuration.ISettings;
         Task DeleteSettingAsync<T>() where T : Nop.Core.Configuration.ISettings;
         Task<T> GetSettingByKeyAsync<T>(string key, T defaultValue = default, int storeId = 0, bool loadSharedValueIfNotFound = false);
-        Task SetSettingAsync<T>(string key, T value, int storeId = 0, bool clearCache = true);
+        Task SetSettingAsync<T>(string key, T value, int storeId = 0);
     }
 
     /// <summary>Settings stored one property a row, named "Class.Property".</summary>
@@ -136,7 +136,7 @@ namespace Nop.Services.Configuration
             return setting == null ? defaultValue : (T)FromText(setting.Value, typeof(T));
         }
 
-        public async Task SetSettingAsync<T>(string key, T value, int storeId = 0, bool clearCache = true)
+        public async Task SetSettingAsync<T>(string key, T value, int storeId = 0)
         {
             var setting = Find(key, storeId);
             if (setting == null)
@@ -154,7 +154,7 @@ namespace Nop.Services.Localization
 {
     public interface ILanguageService
     {
-        Task<IList<Language>> GetAllLanguagesAsync(bool showHidden = false, int storeId = 0);
+        Task<IList<Language>> GetAllLanguagesAsync(bool showHidden = false);
     }
 
     public class LanguageService : ILanguageService
@@ -163,7 +163,7 @@ namespace Nop.Services.Localization
 
         public LanguageService(IRepository<Language> languageRepository) => _languageRepository = languageRepository;
 
-        public async Task<IList<Language>> GetAllLanguagesAsync(bool showHidden = false, int storeId = 0) =>
+        public async Task<IList<Language>> GetAllLanguagesAsync(bool showHidden = false) =>
             _languageRepository.Table.Where(l => showHidden || l.Published).OrderBy(l => l.DisplayOrder).ThenBy(l => l.Id).ToList();
     }
 
@@ -255,11 +255,11 @@ namespace Nop.Services.Catalog
 {
     public interface ICategoryService
     {
-        Task<IList<Category>> GetAllCategoriesAsync(int storeId = 0, bool showHidden = false);
+        Task<IList<Category>> GetAllCategoriesAsync(bool showHidden = false);
         Task<IList<Category>> GetAllCategoriesByParentCategoryIdAsync(int parentCategoryId, bool showHidden = false);
         Task<IList<ProductCategory>> GetProductCategoriesByProductIdAsync(int productId, bool showHidden = false);
         Task<Category> GetCategoryByIdAsync(int categoryId);
-        Task<string> GetFormattedBreadCrumbAsync(Category category, IList<Category> allCategories = null, string separator = ">>", int languageId = 0);
+        Task<string> GetFormattedBreadCrumbAsync(Category category, IList<Category> allCategories = null, string separator = ">>");
     }
 
     public class CategoryService : ICategoryService
@@ -273,7 +273,7 @@ namespace Nop.Services.Catalog
             _productCategoryRepository = productCategoryRepository;
         }
 
-        public async Task<IList<Category>> GetAllCategoriesAsync(int storeId = 0, bool showHidden = false) =>
+        public async Task<IList<Category>> GetAllCategoriesAsync(bool showHidden = false) =>
             _categoryRepository.Table.Where(c => showHidden || c.Published).OrderBy(c => c.DisplayOrder).ThenBy(c => c.Id).ToList();
 
         public async Task<IList<Category>> GetAllCategoriesByParentCategoryIdAsync(int parentCategoryId, bool showHidden = false) =>
@@ -287,7 +287,7 @@ namespace Nop.Services.Catalog
         public Task<Category> GetCategoryByIdAsync(int categoryId) => _categoryRepository.GetByIdAsync(categoryId);
 
         /// <summary>The names from the root down to the category, e.g. "Apparel >> Shoes".</summary>
-        public async Task<string> GetFormattedBreadCrumbAsync(Category category, IList<Category> allCategories = null, string separator = ">>", int languageId = 0)
+        public async Task<string> GetFormattedBreadCrumbAsync(Category category, IList<Category> allCategories = null, string separator = ">>")
         {
             var names = new List<string>();
             var seen = new HashSet<int>();
@@ -303,7 +303,7 @@ namespace Nop.Services.Catalog
 
     public interface IManufacturerService
     {
-        Task<IPagedList<Manufacturer>> GetAllManufacturersAsync(string manufacturerName = "", int storeId = 0, int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false);
+        Task<IPagedList<Manufacturer>> GetAllManufacturersAsync(int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false);
         Task<Manufacturer> GetManufacturerByIdAsync(int manufacturerId);
         Task<IList<ProductManufacturer>> GetProductManufacturersByProductIdAsync(int productId, bool showHidden = false);
     }
@@ -319,8 +319,8 @@ namespace Nop.Services.Catalog
             _productManufacturerRepository = productManufacturerRepository;
         }
 
-        public Task<IPagedList<Manufacturer>> GetAllManufacturersAsync(string manufacturerName = "", int storeId = 0, int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
-            _manufacturerRepository.Table.Where(m => (showHidden || m.Published) && (string.IsNullOrEmpty(manufacturerName) || m.Name.Contains(manufacturerName)))
+        public Task<IPagedList<Manufacturer>> GetAllManufacturersAsync(int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
+            _manufacturerRepository.Table.Where(m => showHidden || m.Published)
                 .OrderBy(m => m.DisplayOrder).ThenBy(m => m.Id).ToPagedListAsync(pageIndex, pageSize);
 
         public Task<Manufacturer> GetManufacturerByIdAsync(int manufacturerId) => _manufacturerRepository.GetByIdAsync(manufacturerId);
@@ -496,7 +496,7 @@ namespace Nop.Services.Logging
 {
     public interface ILogger
     {
-        Task WarningAsync(string message, Exception exception = null, Customer customer = null);
+        Task WarningAsync(string message);
     }
 
     public class DefaultLogger : ILogger
@@ -505,7 +505,7 @@ namespace Nop.Services.Logging
 
         public DefaultLogger(IRepository<Log> logRepository) => _logRepository = logRepository;
 
-        public Task WarningAsync(string message, Exception exception = null, Customer customer = null) =>
+        public Task WarningAsync(string message) =>
             _logRepository.InsertAsync(new Log { LogLevel = "Warning", ShortMessage = message, CreatedOnUtc = DateTime.UtcNow });
     }
 

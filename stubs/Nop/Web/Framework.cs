@@ -115,7 +115,7 @@ namespace Nop.Web.Framework.Models.Extensions
         {
             var pageSize = Math.Max(searchModel.PageSize, 1);
             var pageIndex = Math.Max(searchModel.Page - 1, 0);
-            return new PagedList<T>(list.Skip(pageIndex * pageSize).Take(pageSize), pageIndex, pageSize, list.Count);
+            return new PagedList<T>(list.Skip(pageIndex * pageSize).Take(pageSize), list.Count);
         }
     }
 }
