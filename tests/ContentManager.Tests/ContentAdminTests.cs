@@ -33,7 +33,9 @@ public class ContentAdminTests
         Assert.Equal(1L, shop.Scalar("select StoreId from StoreMapping where EntityId = @id and EntityName = 'ContentRecord'", ("@id", id)));
         Assert.Equal(3L, shop.Scalar("select CustomerRoleId from AclRecord where EntityId = @id and EntityName = 'ContentRecord'", ("@id", id)));
         Assert.Equal(1, shop.Count("select count(*) from ActivityLog where SystemKeyword = 'MelveVo.Content.Add' and EntityId = @id", ("@id", id)));
-        Assert.Contains("The content block has been added.", await shop.GetAsync($"/Admin/ContentAdmin/Edit/{id}"));
+        var edit = await shop.GetAsync($"/Admin/ContentAdmin/Edit/{id}");
+        Assert.Contains("The content block has been added.", edit);
+        Assert.Contains("Sommerschlussverkauf", edit);
     }
 
     [Fact]

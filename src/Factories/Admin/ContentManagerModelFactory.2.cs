@@ -202,7 +202,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
             if (!excludeProperties)
             {
                 //define localized model configuration action
-                Action<ContentRecordLocalizedModel, int> localizedModelConfiguration = null;
+                Func<ContentRecordLocalizedModel, int, Task> localizedModelConfiguration = null;
 
                 // For a new record (contentRecord null), no nested search model is prepared and
                 // the configuration action stays null. Locale entries are still created for each

@@ -228,7 +228,7 @@ namespace Nop.Web.Framework.Factories
 {
     public interface ILocalizedModelFactory
     {
-        Task<IList<T>> PrepareLocalizedModelsAsync<T>(Action<T, int> configure = null) where T : ILocalizedLocaleModel, new();
+        Task<IList<T>> PrepareLocalizedModelsAsync<T>(Func<T, int, Task> configure = null) where T : ILocalizedLocaleModel, new();
     }
 
     public class LocalizedModelFactory : ILocalizedModelFactory
@@ -238,13 +238,14 @@ namespace Nop.Web.Framework.Factories
         public LocalizedModelFactory(ILanguageService languageService) => _languageService = languageService;
 
         /// <summary>One locale model a language, each handed to configure.</summary>
-        public async Task<IList<T>> PrepareLocalizedModelsAsync<T>(Action<T, int> configure = null) where T : ILocalizedLocaleModel, new()
+        public async Task<IList<T>> PrepareLocalizedModelsAsync<T>(Func<T, int, Task> configure = null) where T : ILocalizedLocaleModel, new()
         {
             var locales = new List<T>();
             foreach (var language in await _languageService.GetAllLanguagesAsync(true))
             {
                 var locale = new T { LanguageId = language.Id };
-                configure?.Invoke(locale, language.Id);
+                if (configure != null)
+                    await configure(locale, language.Id);
                 locales.Add(locale);
             }
             return locales;
