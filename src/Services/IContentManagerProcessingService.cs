@@ -1,10 +1,19 @@
 /*
- * The processing service's interface is one partial interface; IContentManagerProcessingService.2.cs
- * declares its calls, among them the one that returns the records whose zones are gathered.
+ * Supplies content blocks to the storefront. One call loads the records used for caching; the
+ * other picks the blocks for a widget zone from the page's product, category, brand ids and path.
  */
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using MelveVo.Plugin.Misc.ContentManager.Domain;
+
 namespace MelveVo.Plugin.Misc.ContentManager.Services
 {
+    /// <summary>
+    /// Service content manager processing service
+    /// </summary>
     public partial interface IContentManagerProcessingService
     {
+        Task<IList<ContentRecord>> GetContentRecordsForCachingAsync();
+        Task<IList<ContentForCaching>> GetContentsForWidgetAsync(int productId, int categoryId, int manufacturerId, string seName, string widgetZone);
     }
 }
