@@ -27,10 +27,10 @@ namespace MelveVo.Plugin.Misc.ContentManager.Helpers
             // instead of reusing a cached one.
             var currentThemeName = await EngineContext.Current.Resolve<IThemeContext>().GetWorkingThemeNameAsync();
             var staticCacheManager = EngineContext.Current.Resolve<IStaticCacheManager>();
-            var cashKey = staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.THEMES_PATH_CacheKey, currentThemeName, file);
+            var cacheKey = staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.THEMES_PATH_CacheKey, currentThemeName, file);
             // The file system is only checked on a cache miss; after that the chosen path is
             // reused.
-            return await staticCacheManager.GetAsync(cashKey, () =>
+            return await staticCacheManager.GetAsync(cacheKey, () =>
             {
                 var fileProvider = EngineContext.Current.Resolve<Nop.Core.Infrastructure.INopFileProvider>();
                 //try current view theme

@@ -160,11 +160,11 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             var commaSeparatedAllowedCustomerRoleIds = string.Join(",", allowedCustomerRolesIds);
 
             var store = await _storeContext.GetCurrentStoreAsync();
-            var cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentRecords_All_CacheKey, store.Id, commaSeparatedAllowedCustomerRoleIds );
+            var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentRecords_All_CacheKey, store.Id, commaSeparatedAllowedCustomerRoleIds );
             // The factory runs only on a cache miss, so its end-date filter reflects when the
             // entry was built. The end-date check in the widget method is what drops records that
             // expire while they are cached.
-            return await _staticCacheManager.GetAsync(cashKey,
+            return await _staticCacheManager.GetAsync(cacheKey,
             async () =>
             {
                 var query = _contentmaprepository.Table.Where(c => c.Published);
@@ -219,9 +219,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 {
                     // The product stage uses this same key, so both stages share one cached
                     // manufacturer list per record.
-                    var cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentManufacturers_ContenRecordId_CacheKey, contentRecord.Id);
+                    var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentManufacturers_ContentRecordId_CacheKey, contentRecord.Id);
 
-                    var contentManufacturers = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentManufacturersByContentIdAsync(contentRecord.Id));
+                    var contentManufacturers = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentManufacturersByContentIdAsync(contentRecord.Id));
 
                     if (!contentManufacturers.Any())
                         continue;
@@ -244,9 +244,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             {
                 foreach (var contentRecord in contentRecords.ToList())
                 {
-                    var cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentCategories_ContenRecordId_CacheKey, contentRecord.Id);
+                    var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentCategories_ContentRecordId_CacheKey, contentRecord.Id);
 
-                    var contentCategories = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentCategoriesByContentIdAsync(contentRecord.Id));
+                    var contentCategories = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentCategoriesByContentIdAsync(contentRecord.Id));
 
                     if (!contentCategories.Any())
                         continue;
@@ -283,15 +283,15 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             {
                 foreach (var contentRecord in contentRecords.ToList())
                 {
-                    var cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentProducts_ContenRecordId_CacheKey, contentRecord.Id);
+                    var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentProducts_ContentRecordId_CacheKey, contentRecord.Id);
 
-                    var contentProducts = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentProductsByContentIdAsync(contentRecord.Id, 0, int.MaxValue - 1));
+                    var contentProducts = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentProductsByContentIdAsync(contentRecord.Id, 0, int.MaxValue - 1));
 
                     if (contentProducts.Any(s => s.ProductId == productId))
                         continue;
 
-                    cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentManufacturers_ContenRecordId_CacheKey, contentRecord.Id);
-                    var contentManufacturers = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentManufacturersByContentIdAsync(contentRecord.Id));
+                    cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentManufacturers_ContentRecordId_CacheKey, contentRecord.Id);
+                    var contentManufacturers = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentManufacturersByContentIdAsync(contentRecord.Id));
 
                     // When the record has no manufacturer links, the product's manufacturers are
                     // not loaded. The empty list then counts toward the final test.
@@ -311,9 +311,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                             continue;
                     }
 
-                    cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentCategories_ContenRecordId_CacheKey, contentRecord.Id);
+                    cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentCategories_ContentRecordId_CacheKey, contentRecord.Id);
 
-                    var contentCategories = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentCategoriesByContentIdAsync(contentRecord.Id));
+                    var contentCategories = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentCategoriesByContentIdAsync(contentRecord.Id));
 
                     if (contentCategories.Any())
                     {
@@ -365,9 +365,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             {
                 foreach (var contentRecord in contentRecords.ToList())
                 {
-                    var cashKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentSlugs_ContenRecordId_CacheKey, contentRecord.Id);
+                    var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.ContentSlugs_ContentRecordId_CacheKey, contentRecord.Id);
 
-                    var contentSlugs = await _staticCacheManager.GetAsync(cashKey, async () => await _contentManagerService.GetContentSlugsByContentIdAsync(contentRecord.Id));
+                    var contentSlugs = await _staticCacheManager.GetAsync(cacheKey, async () => await _contentManagerService.GetContentSlugsByContentIdAsync(contentRecord.Id));
 
                     if (!contentSlugs.Any())
                         continue;

@@ -24,10 +24,10 @@ namespace MelveVo.Plugin.Misc.ContentManager.Infrastructure.Cache
         public static CacheKey Content_AllWidgets_CacheKey => new CacheKey("MelveVo.ContentManager.AllWidget-{0}", ContentRecord_Pattern_PrefixCacheKey);
 
         public static CacheKey ContentRecords_All_CacheKey => new CacheKey("MelveVo.ContentManager.WidgetZone-{0}-{1}", ContentRecord_Pattern_PrefixCacheKey);
-        public static CacheKey ContentSlugs_ContenRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentSlugs-{0}", ContentRecord_Pattern_PrefixCacheKey);
-        public static CacheKey ContentProducts_ContenRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentProducts-{0}", ContentRecord_Pattern_PrefixCacheKey);
-        public static CacheKey ContentCategories_ContenRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentCategories-{0}", ContentRecord_Pattern_PrefixCacheKey);
-        public static CacheKey ContentManufacturers_ContenRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentManufacturer-{0}", ContentRecord_Pattern_PrefixCacheKey);
+        public static CacheKey ContentSlugs_ContentRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentSlugs-{0}", ContentRecord_Pattern_PrefixCacheKey);
+        public static CacheKey ContentProducts_ContentRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentProducts-{0}", ContentRecord_Pattern_PrefixCacheKey);
+        public static CacheKey ContentCategories_ContentRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentCategories-{0}", ContentRecord_Pattern_PrefixCacheKey);
+        public static CacheKey ContentManufacturers_ContentRecordId_CacheKey => new CacheKey("MelveVo.ContentManager.ContentManufacturer-{0}", ContentRecord_Pattern_PrefixCacheKey);
 
     }
 }
