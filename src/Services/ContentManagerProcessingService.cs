@@ -33,7 +33,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
     {
         #region Fields
 
-        private readonly IRepository<ContentRecord> _contentmaprepository;
+        private readonly IRepository<ContentRecord> _contentRecordRepository;
         private readonly IContentManagerService _contentManagerService;
         private readonly ICategoryService _categoryService;
         private readonly IManufacturerService _manufacturerService;
@@ -63,7 +63,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
         /// Ctor
         /// </summary>
         /// <param name="contentManagerService">ContentManager service</param>
-        /// <param name="contentmaprepository">ContentRecord repository</param>
+        /// <param name="contentRecordRepository">ContentRecord repository</param>
         /// <param name="categoryService">Category service</param>
         /// <param name="manufacturerService">Manufacturer service</param>
         /// <param name="aclService">Acl service</param>
@@ -77,7 +77,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
         /// <param name="catalogSettings">Catalog settings</param>
         /// <param name="zendatraLogger">ZENDATRA logger</param>
         public ContentManagerProcessingService(IContentManagerService contentManagerService,
-            IRepository<ContentRecord> contentmaprepository,
+            IRepository<ContentRecord> contentRecordRepository,
             ICategoryService categoryService,
             IManufacturerService manufacturerService,
             IAclService aclService,
@@ -92,7 +92,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             ZENDATRALogger zendatraLogger)
         {
             _contentManagerService = contentManagerService;
-            _contentmaprepository = contentmaprepository;
+            _contentRecordRepository = contentRecordRepository;
             _categoryService = categoryService;
             _manufacturerService = manufacturerService;
             _aclService = aclService;
@@ -167,7 +167,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             return await _staticCacheManager.GetAsync(cacheKey,
             async () =>
             {
-                var query = _contentmaprepository.Table.Where(c => c.Published);
+                var query = _contentRecordRepository.Table.Where(c => c.Published);
                 // The start date is not checked here. Records scheduled for later are cached and
                 // held back by the widget method until they start.
                 query = query.Where(p => !p.DatenEndUtc.HasValue || p.DatenEndUtc.Value > DateTime.UtcNow);

@@ -33,15 +33,15 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
         /// Repository for the content records themselves; each link table below points back to a
         /// record through its ContentId column.
         /// </summary>
-        private readonly IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentRecord> _contentmaprepository;
+        private readonly IRepository<ContentRecord> _contentRecordRepository;
         /// <summary>
         /// Link-row repositories, one per target kind; every by-content lookup in this service
         /// filters one of these on ContentId.
         /// </summary>
-        private readonly IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentProduct> _contentproductmaprepository;
-        private readonly IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentCategory> _contentcategorymaprepository;
-        private readonly IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentManufacturer> _contentmanufacturermaprepository;
-        private readonly IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentSlug> _contentSlugmaprepository;
+        private readonly IRepository<ContentProduct> _contentProductRepository;
+        private readonly IRepository<ContentCategory> _contentCategoryRepository;
+        private readonly IRepository<ContentManufacturer> _contentManufacturerRepository;
+        private readonly IRepository<ContentSlug> _contentSlugRepository;
 
         #endregion
 
@@ -51,18 +51,18 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
         /// All five repositories come from the container, and the constructor only stores them.
         /// </summary>
         public ContentManagerService(
-            IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentRecord> contentmaprepository,
-            IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentProduct> contentproductmaprepository,
-            IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentCategory> contentcategorymaprepository,
-            IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentManufacturer> contentmanufacturermaprepository,
-            IRepository<MelveVo.Plugin.Misc.ContentManager.Domain.ContentSlug> contentSlugmaprepository
+            IRepository<ContentRecord> contentRecordRepository,
+            IRepository<ContentProduct> contentProductRepository,
+            IRepository<ContentCategory> contentCategoryRepository,
+            IRepository<ContentManufacturer> contentManufacturerRepository,
+            IRepository<ContentSlug> contentSlugRepository
             )
         {
-            _contentmaprepository = contentmaprepository;
-            _contentproductmaprepository = contentproductmaprepository;
-            _contentcategorymaprepository = contentcategorymaprepository;
-            _contentmanufacturermaprepository = contentmanufacturermaprepository;
-            _contentSlugmaprepository = contentSlugmaprepository;
+            _contentRecordRepository = contentRecordRepository;
+            _contentProductRepository = contentProductRepository;
+            _contentCategoryRepository = contentCategoryRepository;
+            _contentManufacturerRepository = contentManufacturerRepository;
+            _contentSlugRepository = contentSlugRepository;
         }
 
         #endregion
@@ -88,7 +88,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Table is a query that has not run yet, so each filter below adds to the SQL, and
             // nothing reaches the database until the paging call.
-            var contents = _contentmaprepository.Table;
+            var contents = _contentRecordRepository.Table;
             // Null, empty or whitespace-only titles skip the filter. Otherwise Contains keeps
             // records whose Title holds the text anywhere, e.g. "sale" matches "Summer sale".
             if (!string.IsNullOrWhiteSpace(contentTitle))
@@ -99,7 +99,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             // records linked to both.
             if (productId > 0)
             {
-                var contentProductQuery = _contentproductmaprepository.Table.Where(pm => pm.ProductId == productId);
+                var contentProductQuery = _contentProductRepository.Table.Where(pm => pm.ProductId == productId);
                 // Any becomes an existence check rather than a join, so a record linked twice to
                 // the same product still appears once in the list.
                 contents = contents.Where(p =>contentProductQuery.Any(pm => pm.ContentId == p.Id));
@@ -107,7 +107,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             if (categoryId > 0)
             {
-                var contentCategoryQuery = _contentcategorymaprepository.Table.Where(pm => pm.CategoryId == categoryId);
+                var contentCategoryQuery = _contentCategoryRepository.Table.Where(pm => pm.CategoryId == categoryId);
                 // Same existence pattern against the category link rows, added on top of any
                 // product condition already in the query.
                 contents = contents.Where(p => contentCategoryQuery.Any(pm => pm.ContentId == p.Id));
@@ -115,7 +115,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             if (manufacturerId > 0)
             {
-                var contentManufacturerQuery = _contentmanufacturermaprepository.Table.Where(pm => pm.ManufacturerId == manufacturerId);
+                var contentManufacturerQuery = _contentManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId);
                 // Manufacturer condition, built the same way, so it also never multiplies rows.
                 contents = contents.Where(p => contentManufacturerQuery.Any(pm => pm.ContentId == p.Id));
             }
@@ -129,9 +129,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Counting and slicing run here on the filtered, ordered query, e.g. pageIndex 2 with
             // pageSize 10 yields the 21st to 30th matching records.
-            var content = await contents.ToPagedListAsync(pageIndex, pageSize);
-
-            return content;
+            return await contents.ToPagedListAsync(pageIndex, pageSize);
         }
 
 
@@ -145,7 +143,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (content == null)
                 throw new ArgumentNullException(nameof(content));
 
-            await _contentmaprepository.InsertAsync(content);
+            await _contentRecordRepository.InsertAsync(content);
         }
 
 
@@ -163,7 +161,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Unlike the link-row getters below, this lookup passes a cache-key function, and that
             // function returns default rather than building a key of its own.
-            return await _contentmaprepository.GetByIdAsync(contentId, cache => default);
+            return await _contentRecordRepository.GetByIdAsync(contentId, cache => default);
         }
 
 
@@ -178,7 +176,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // The whole entity is written back, so every field the caller holds, changed or not,
             // replaces the stored values.
-            await _contentmaprepository.UpdateAsync(content);
+            await _contentRecordRepository.UpdateAsync(content);
         }
 
 
@@ -193,7 +191,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Only the record row is deleted here; the database's cascading foreign keys remove
             // the product, category, manufacturer and slug rows with its ContentId.
-            await _contentmaprepository.DeleteAsync(content);
+            await _contentRecordRepository.DeleteAsync(content);
         }
 
         #region Content products
@@ -210,7 +208,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             // This getter does not short-circuit contentId 0; that value is sent to the database
             // like any other. No ordering is added, so rows arrive in the order the database
             // returns them, and page boundaries follow that order.
-            return await _contentproductmaprepository.GetAllPagedAsync(query =>{
+            return await _contentProductRepository.GetAllPagedAsync(query =>{
                 query = query.Where(p => p.ContentId == contentId);
                 return query;
             }, pageIndex, pageSize);
@@ -228,7 +226,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (productContentId == 0)
                 return null;
 
-            return await _contentproductmaprepository.GetByIdAsync(productContentId);
+            return await _contentProductRepository.GetByIdAsync(productContentId);
         }
 
 
@@ -242,7 +240,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentproduct));
 
             // Removes just this one link, and the content record and the product stay in place.
-            await _contentproductmaprepository.DeleteAsync(contentproduct);
+            await _contentProductRepository.DeleteAsync(contentproduct);
         }
 
 
@@ -257,7 +255,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // The link row is stored as given, and this method does not check whether the same
             // ContentId and ProductId pair already exists.
-            await _contentproductmaprepository.InsertAsync(contentproduct);
+            await _contentProductRepository.InsertAsync(contentproduct);
         }
 
 
@@ -271,7 +269,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentproduct));
 
             // Rejects null like the other writers, then saves the entire link row.
-            await _contentproductmaprepository.UpdateAsync(contentproduct);
+            await _contentProductRepository.UpdateAsync(contentproduct);
         }
 
 
@@ -294,13 +292,12 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // All category links for the record are loaded at once, unpaged and unordered, unlike
             // the product links, which come a page at a time.
-            var query = from pc in _contentcategorymaprepository.Table
+            var query = from pc in _contentCategoryRepository.Table
                         where pc.ContentId == contentId 
                         select pc; 
                         
 
-            var contentcategor = await query.ToListAsync();
-            return contentcategor;
+            return await query.ToListAsync();
         }
 
 
@@ -315,7 +312,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (contentcategoryId == 0)
                 return null;
 
-            return await _contentcategorymaprepository.GetByIdAsync(contentcategoryId);
+            return await _contentCategoryRepository.GetByIdAsync(contentcategoryId);
         }
 
 
@@ -329,7 +326,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentcategory));
 
             // Removes only the link, and the category itself is not affected.
-            await _contentcategorymaprepository.DeleteAsync(contentcategory);
+            await _contentCategoryRepository.DeleteAsync(contentcategory);
         }
 
 
@@ -344,7 +341,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // No duplicate check is made, so inserting the same record and category pair twice
             // stores two rows.
-            await _contentcategorymaprepository.InsertAsync(contentcategory);
+            await _contentCategoryRepository.InsertAsync(contentcategory);
         }
 
 
@@ -358,7 +355,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentcategory));
 
             // Saves every field of the given link row.
-            await _contentcategorymaprepository.UpdateAsync(contentcategory);
+            await _contentCategoryRepository.UpdateAsync(contentcategory);
         }
 
         #endregion
@@ -378,13 +375,12 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Loads every manufacturer link for the record in one unpaged query, following the
             // category pattern.
-            var query = from pc in _contentmanufacturermaprepository.Table
+            var query = from pc in _contentManufacturerRepository.Table
                         where pc.ContentId == contentId
                         select pc;
 
 
-            var contentmanufacturer = await query.ToListAsync();
-            return contentmanufacturer;
+            return await query.ToListAsync();
         }
 
 
@@ -399,7 +395,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (contentManufacturerId == 0)
                 return null;
 
-            return await _contentmanufacturermaprepository.GetByIdAsync(contentManufacturerId);
+            return await _contentManufacturerRepository.GetByIdAsync(contentManufacturerId);
         }
 
 
@@ -413,7 +409,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentManufacturer));
 
             // Deletes the link row only.
-            await _contentmanufacturermaprepository.DeleteAsync(contentManufacturer);
+            await _contentManufacturerRepository.DeleteAsync(contentManufacturer);
         }
 
 
@@ -427,7 +423,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentManufacturer));
 
             // Stored as given, with no duplicate check on the record and manufacturer pair.
-            await _contentmanufacturermaprepository.InsertAsync(contentManufacturer);
+            await _contentManufacturerRepository.InsertAsync(contentManufacturer);
         }
 
 
@@ -441,7 +437,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentManufacturer));
 
             // Writes back the whole link row.
-            await _contentmanufacturermaprepository.UpdateAsync(contentManufacturer);
+            await _contentManufacturerRepository.UpdateAsync(contentManufacturer);
         }
 
         #endregion
@@ -461,13 +457,12 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // Every slug row for the record is read in one query with no order, so callers should
             // not rely on which slug comes first.
-            var query = from pc in _contentSlugmaprepository.Table
+            var query = from pc in _contentSlugRepository.Table
                         where pc.ContentId == contentId
                         select pc;
 
 
-            var contentUrls = await query.ToListAsync();
-            return contentUrls;
+            return await query.ToListAsync();
         }
 
 
@@ -482,7 +477,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
             if (contentSlugId == 0)
                 return null;
 
-            return await _contentSlugmaprepository.GetByIdAsync(contentSlugId);
+            return await _contentSlugRepository.GetByIdAsync(contentSlugId);
         }
 
 
@@ -496,7 +491,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentSlug));
 
             // Removes this one slug row, and the record's other slugs stay in place.
-            await _contentSlugmaprepository.DeleteAsync(contentSlug);
+            await _contentSlugRepository.DeleteAsync(contentSlug);
         }
 
 
@@ -511,7 +506,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
 
             // The slug row is inserted as given, and this method checks neither its text nor
             // whether it repeats another row.
-            await _contentSlugmaprepository.InsertAsync(contentSlug);
+            await _contentSlugRepository.InsertAsync(contentSlug);
         }
 
 
@@ -525,7 +520,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Services
                 throw new ArgumentNullException(nameof(contentSlug));
 
             // Saves the full slug row after the null check.
-            await _contentSlugmaprepository.UpdateAsync(contentSlug);
+            await _contentSlugRepository.UpdateAsync(contentSlug);
         }
 
         #endregion
