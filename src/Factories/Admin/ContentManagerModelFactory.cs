@@ -231,9 +231,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
                 await _storeMappingSupportedModelFactory.PrepareModelStoresAsync(model, contentRecord, excludeProperties);
 
                 // Each zone name is used as both the Text and the Value of its choice.
-                foreach (var article in GetWidgetZones())
+                foreach (var widgetZone in GetWidgetZones())
                 {
-                    model.AvailableWidgets.Add(new SelectListItem { Text = article, Value = article });
+                    model.AvailableWidgets.Add(new SelectListItem { Text = widgetZone, Value = widgetZone });
                 }
                 // Hidden categories are included. Passing the full list to
                 // GetFormattedBreadCrumbAsync builds each category's parent path from that same
@@ -260,7 +260,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
             return model;
         }
         
-        // #8 Products Linked Tab
+        // Products Linked Tab
         public virtual async Task<ContentProductListModel> PrepareContentProductListModelAsync(ContentProductSearchModel searchModel)
         {
             // Here the service does the paging itself. For example, Page 2 with PageSize 10 asks
@@ -278,15 +278,15 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
                 return contentProducts.SelectAwait(async x =>
                 {
                     //fill in model values from the entity
-                    var productModel = await _productService.GetProductByIdAsync(x.ProductId);
+                    var product = await _productService.GetProductByIdAsync(x.ProductId);
                     string productName;
                     bool published;
                     // A link whose product is no longer found is still listed. It shows the fixed
                     // placeholder name and Published false, so the admin can see it and remove it.
-                    if (productModel != null)
+                    if (product != null)
                     {
-                        productName = productModel.Name;
-                        published = productModel.Published;
+                        productName = product.Name;
+                        published = product.Published;
                     }
                     else
                     {
@@ -307,7 +307,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
             return contentProductListModel;
         }
         
-        // #11 Categories Linked Tab
+        // Categories Linked Tab
         public virtual async Task<ContentCategoryListModel> PrepareContentCategoryListModelAsync(ContentCategorySearchModel searchModel)
         {
             // Unlike the product tab, all of the block's category links are loaded first.
@@ -352,7 +352,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
             return contentCategoryListModel;
         }
         
-        // #13 Manufacturers Linked Tab
+        // Manufacturers Linked Tab
         public virtual async Task<ContentManufacturerListModel> PrepareContentManufacturerListModelAsync(ContentManufacturerSearchModel searchModel)
         {
             // Like the category tab, this loads every manufacturer link for the block and pages it
@@ -365,13 +365,13 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
                 return contentManufacturers.SelectAwait(async x =>
                 {
                     //fill in model values from the entity
-                    var manufacturerModel = await _manufacturerService.GetManufacturerByIdAsync(x.ManufacturerId);
+                    var manufacturer = await _manufacturerService.GetManufacturerByIdAsync(x.ManufacturerId);
                     string manufacturerName;
                     bool published;
-                    if (manufacturerModel != null)
+                    if (manufacturer != null)
                     {
-                        manufacturerName = manufacturerModel.Name;
-                        published = manufacturerModel.Published;
+                        manufacturerName = manufacturer.Name;
+                        published = manufacturer.Published;
                     }
                     else
                     {
@@ -395,7 +395,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Factories.Admin
         }
         
         
-        // #17 Slugs Tab
+        // Slugs Tab
         public virtual async Task<ContentSlugListModel> PrepareContentSlugListModelAsync(ContentSlugSearchModel searchModel)
         {
             var slugs = await _contentManagerService.GetContentSlugsByContentIdAsync(contentId: searchModel.ContentId);
