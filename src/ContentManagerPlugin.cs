@@ -143,7 +143,7 @@ namespace MelveVo.Plugin.Misc.ContentManager
 
             //submenu items
 
-            var SubMenuItem1 = new SiteMapNode
+            var listMenuItem = new SiteMapNode
             {
                 Title = await localizationService.GetResourceAsync("Admin.MelveVo.Plugin.Misc.ContentManager.Menu.List"),
                 ControllerName = "",
@@ -155,9 +155,9 @@ namespace MelveVo.Plugin.Misc.ContentManager
                 IconClass = "far fa-circle"
             };
             // With empty controller and action names, both entries link through their Url values.
-            pluginNode.ChildNodes.Add(SubMenuItem1);
+            pluginNode.ChildNodes.Add(listMenuItem);
 
-            var SubMenuItem2 = new SiteMapNode
+            var configureMenuItem = new SiteMapNode
             {
                 Title = await localizationService.GetResourceAsync("Admin.MelveVo.Plugin.Misc.ContentManager.Menu.Configure"),
                 ControllerName = "",
@@ -168,7 +168,7 @@ namespace MelveVo.Plugin.Misc.ContentManager
                 SystemName = "MelveVo.ContentManager.Configure",
                 IconClass = "far fa-circle"
             };
-            pluginNode.ChildNodes.Add(SubMenuItem2);
+            pluginNode.ChildNodes.Add(configureMenuItem);
 
         }
 
@@ -176,7 +176,7 @@ namespace MelveVo.Plugin.Misc.ContentManager
         /// Install runs in order: locale texts first, then settings, then widget activation, and
         /// finally the base install.
         /// </summary>
-        public override async System.Threading.Tasks.Task InstallAsync()
+        public override async Task InstallAsync()
         {
             //locales
             await InstallLocaleResources.InstallAsync();
@@ -186,13 +186,13 @@ namespace MelveVo.Plugin.Misc.ContentManager
             // nothing to upgrade.
             await settingService.SaveSettingAsync<ContentSettings>(new ContentSettings() { Enabled = true, SerialNumber = "", showDebugInfo = false, Version = PluginLog.ReleaseVersion });
 
-            var partySettings = EngineContext.Current.Resolve<WidgetSettings>();
+            var widgetSettings = EngineContext.Current.Resolve<WidgetSettings>();
             // The contains check prevents a duplicate system name and skips saving when the widget
             // is already active.
-            if (!partySettings.ActiveWidgetSystemNames.Contains(this.PluginDescriptor.SystemName))
+            if (!widgetSettings.ActiveWidgetSystemNames.Contains(this.PluginDescriptor.SystemName))
             {
-                partySettings.ActiveWidgetSystemNames.Add(this.PluginDescriptor.SystemName);
-                await settingService.SaveSettingAsync(partySettings);
+                widgetSettings.ActiveWidgetSystemNames.Add(this.PluginDescriptor.SystemName);
+                await settingService.SaveSettingAsync(widgetSettings);
             }
 
             await base.InstallAsync();
@@ -209,12 +209,12 @@ namespace MelveVo.Plugin.Misc.ContentManager
             var settingService = EngineContext.Current.Resolve<ISettingService>();
             await settingService.DeleteSettingAsync<ContentSettings>();
 
-            var partySettings = EngineContext.Current.Resolve<WidgetSettings>();
+            var widgetSettings = EngineContext.Current.Resolve<WidgetSettings>();
             // Widget settings are saved only when the name was actually present in the list.
-            if (partySettings.ActiveWidgetSystemNames.Contains(this.PluginDescriptor.SystemName))
+            if (widgetSettings.ActiveWidgetSystemNames.Contains(this.PluginDescriptor.SystemName))
             {
-                partySettings.ActiveWidgetSystemNames.Remove(this.PluginDescriptor.SystemName);
-                await settingService.SaveSettingAsync(partySettings);
+                widgetSettings.ActiveWidgetSystemNames.Remove(this.PluginDescriptor.SystemName);
+                await settingService.SaveSettingAsync(widgetSettings);
             }
 
             await base.UninstallAsync();
