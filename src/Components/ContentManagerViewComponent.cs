@@ -95,7 +95,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Components
 
             // The path is passed to the service as the page address, so /summer-sale becomes
             // summer-sale; anything from a question mark on is also cut.
-            string seName = (string)HttpContext.Request.Path;
+            string seName = HttpContext.Request.Path;
             if (showDebugInfo)
                 await LogMessageAsync($"ContentManagerViewComponent. seName={seName}");
 

@@ -32,7 +32,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Helpers
             // reused.
             return await staticCacheManager.GetAsync(cacheKey, () =>
             {
-                var fileProvider = EngineContext.Current.Resolve<Nop.Core.Infrastructure.INopFileProvider>();
+                var fileProvider = EngineContext.Current.Resolve<INopFileProvider>();
                 //try current view theme
 
                 //for theme
@@ -44,9 +44,9 @@ namespace MelveVo.Plugin.Misc.ContentManager.Helpers
                     if (!fileProvider.FileExists(fileProvider.MapPath(directoryPath)))
                     {
                         //for plugin theme
-                        directoryPath = $"{MelveVo.Plugin.Misc.ContentManager.PluginLog.Folder}Themes/" + currentThemeName + "/" + file;
+                        directoryPath = $"{PluginLog.Folder}Themes/" + currentThemeName + "/" + file;
                         if (!fileProvider.FileExists(fileProvider.MapPath(directoryPath)))
-                            directoryPath = $"{MelveVo.Plugin.Misc.ContentManager.PluginLog.Folder}Views/" + file;
+                            directoryPath = $"{PluginLog.Folder}Views/" + file;
                     }
                 }
                 return directoryPath;

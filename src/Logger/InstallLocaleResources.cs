@@ -27,7 +27,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Logger
             var path = PluginLog.Folder + "Resources/";
             ILanguageService _languageService = EngineContext.Current.Resolve<ILanguageService>();
             IRepository<LocaleStringResource> _lsrRepository = EngineContext.Current.Resolve<IRepository<LocaleStringResource>>();
-            var fileProvider = EngineContext.Current.Resolve<Nop.Core.Infrastructure.INopFileProvider>();
+            var fileProvider = EngineContext.Current.Resolve<INopFileProvider>();
 
             //get all languages
             var languages = await _languageService.GetAllLanguagesAsync(true);

@@ -32,8 +32,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Components.Admin
         /// </summary>
         private string GetViewName(string viewname)
         {
-            string viewName = "~/Plugins/MelveVo.ContentManager/Views/ContentAdmin/" + viewname + ".cshtml";
-            return viewName;
+            return "~/Plugins/MelveVo.ContentManager/Views/ContentAdmin/" + viewname + ".cshtml";
         }
 
         public async Task<IViewComponentResult> InvokeAsync(string widgetZone, object additionalData = null)

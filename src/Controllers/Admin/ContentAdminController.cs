@@ -251,8 +251,7 @@ namespace MelveVo.Plugin.Misc.ContentManager.Controllers.Admin
         /// </summary>
         private string GetViewName(string viewname)
         {
-            var viewName = "~/Plugins/MelveVo.ContentManager/Views/ContentAdmin/" + viewname + ".cshtml";
-            return viewName;
+            return "~/Plugins/MelveVo.ContentManager/Views/ContentAdmin/" + viewname + ".cshtml";
         }
 
         /// <summary>
